@@ -1,5 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
+using GateInstructionType = SwipeGate.GateInstructionType;
 
 /// <summary>
 /// Shown for one product; Start masks its icon, and the gate destroys itself once passed or once
@@ -35,23 +36,23 @@ public class BookShelfParentGate : MonoBehaviour {
 			// showing a blank frame.
 			Destroy(icon.gameObject.transform.parent.gameObject);
 		}
-		parentsOnly.text = Localization.GetLocalizedString("ParentsOnly");
+		parentsOnly.text = TextLocalization.GetString("ParentsOnly");
 	}
 
 	public virtual void instructionRolled (GateInstructionType instructionType) {
 		// Any value other than Left, Down or Right falls to the swipe-up text.
 		switch(instructionType){
 		case GateInstructionType.Left:
-			instructions.text = Localization.GetLocalizedString("BookshelfGateSwipeLeft");
+			instructions.text = TextLocalization.GetString("BookshelfGateSwipeLeft");
 			break;
 		case GateInstructionType.Down:
-			instructions.text = Localization.GetLocalizedString("BookshelfGateSwipeDown");
+			instructions.text = TextLocalization.GetString("BookshelfGateSwipeDown");
 			break;
 		case GateInstructionType.Right:
-			instructions.text = Localization.GetLocalizedString("BookshelfGateSwipeRight");
+			instructions.text = TextLocalization.GetString("BookshelfGateSwipeRight");
 			break;
 		default:
-			instructions.text = Localization.GetLocalizedString("BookshelfGateSwipeUp");
+			instructions.text = TextLocalization.GetString("BookshelfGateSwipeUp");
 			break;  
 		}
 	}
@@ -59,12 +60,19 @@ public class BookShelfParentGate : MonoBehaviour {
 	public virtual void gatePassed () {
 		if (Application.internetReachability != NetworkReachability.NotReachable) {
 			sendGatePassedEvent ();
+			Application.OpenURL (product.url);
 		} else {
 			displayNoConnectionDialogue ();
 		}
 		
 		// The gate is destroyed on both paths, so it never stays open after a pass.
 		Destroy(gameObject);		
+	}
+
+	public virtual void SetProductUrlFromSwrveMessage (string url) {
+		// A marketing message names only a URL, so the gate gets a product holding just that.
+		product = new Product();
+		product.url = url;
 	}
 
 	public virtual void sendGatePassedEvent (){

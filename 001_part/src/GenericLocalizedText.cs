@@ -8,6 +8,6 @@ public class GenericLocalizedText : MonoBehaviour {
 	public Text textComp;
 	public string key;
 	public virtual void Start(){
-		textComp.text = Localization.GetLocalizedString(key);
+		textComp.text = TextLocalization.GetString(key);
 	}
 }

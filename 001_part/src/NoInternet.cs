@@ -11,7 +11,7 @@ public class NoInternet : MonoBehaviour {
 		// With messWithInput set, input is turned off while the notice shows and turned back on in
 		// OnDestroy.
 		if (messWithInput == true) Camera.main.SendMessage ("enableInput", false);
-		noInternetMessageText.text = Localization.GetLocalizedString ("NoInternet");
+		noInternetMessageText.text = TextLocalization.GetString ("NoInternet");
 		StartCoroutine(animateIn());
 	}
 

@@ -1,6 +1,7 @@
 using UnityEngine;
 using System;
 using System.Collections;
+using GateInstructionType = SwipeGate.GateInstructionType;
 
 /// <summary>
 /// Parent gate dialog. A matching two-finger swipe sends "gatePassed" to this object; a wrong swipe
@@ -154,7 +155,7 @@ public class ParentGateGeneric : MonoBehaviour
 			lastTrackingTime = Time.time;
 			yield return null;
 		}
-		// Both fingers must agree with each other and with the instruction. Undefined never equals
+		// Both fingers must agree with each other and with the instruction. None never equals
 		// a rolled direction, so it fails.
 		if (performedSwipeGesture1 == performedSwipeGesture2 && performedSwipeGesture1 == instructionType)
 		{
@@ -200,7 +201,7 @@ public class ParentGateGeneric : MonoBehaviour
 	public virtual GateInstructionType evaluateGesture(Vector2 delta)
 	{
 		// The dominant axis must exceed three times the other. For example, (300, 90) reads as
-		// horizontal, but (300, 110) returns Undefined.
+		// horizontal, but (300, 110) returns None.
 		if (Mathf.Abs(delta.x) > Mathf.Abs(delta.y * 3))
 		{
 			// The distance threshold scales with screen height on both axes. On a 1080 px tall
@@ -231,7 +232,7 @@ public class ParentGateGeneric : MonoBehaviour
 				}
 			}
 		}
-		return GateInstructionType.Undefined;
+		return GateInstructionType.None;
 	}
 	
 	public virtual void gatePassedSuccessfully()

@@ -7,7 +7,7 @@ using System.Collections;
 /// on Y.
 /// </summary>
 [Serializable]
-public class Ripple : MonoBehaviour
+public partial class Ripple : MonoBehaviour
 {
 	public float waterLevel = -0.08f;
 	
@@ -29,6 +29,12 @@ public class Ripple : MonoBehaviour
 	{
 		// Every ripple is pinned to waterLevel height, whatever Y value the caller passes.
 		transform.position = new Vector3(transform.position.x, waterLevel, transform.position.z);
+		// The pool of periodic ripples is set up only when ripplesPeriod is above 0, and the
+		// circle and trail pair only when its transforms are given.
+		if (ripplesPeriod > 0)
+			SetUpRipplePool();
+		if (addRippleTransform == null)
+			return;
 		addRippleRenderer = addRippleTransform.gameObject.GetComponent<Renderer>() as Renderer;
 		multiplyRippleRenderer = multiplyRippleTransform.gameObject.GetComponent<Renderer>() as Renderer;
 		addRippleRenderer.enabled = false;

@@ -121,7 +121,7 @@ public class Dog : Animal
         base.OnPointerDown(touch);
 		Debug.Log("OnPointerDown(" + touch.position + ")");
 
-        if (state == State.Locked && Bear.Instance.interactable)
+        if (state == State.Idle && Bear.Instance.interactable)
         {
             LookingManager.Instance.Reset();
             LookingManager.Instance.mainObjectOfInterest = headTransform;
@@ -340,6 +340,6 @@ public class Dog : Animal
 			}
 		}
 
-		ShowNote();
+		ShowNote(1f);
 	}
 }

@@ -76,7 +76,7 @@ public class Duck : Animal
 	{
 		base.OnPointerDown(touch);
 
-		if (state == State.Locked && Bear.Instance.interactable)
+		if (state == State.Idle && Bear.Instance.interactable)
 		{
 			LookingManager.Instance.Reset();
 			LookingManager.Instance.mainObjectOfInterest = gameObject.transform;

@@ -92,7 +92,7 @@ public class Fish : Animal
         base.OnPointerDown(touch);
         Debug.Log("OnPointerDown(" + touch.position + ")");
 
-        if (state == State.Locked && Bear.Instance.interactable)
+        if (state == State.Idle && Bear.Instance.interactable)
         {
             LookingManager.Instance.Reset();
             LookingManager.Instance.mainObjectOfInterest = gameObject.transform;

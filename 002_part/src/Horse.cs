@@ -33,7 +33,7 @@ public class Horse : Animal
 	{
 		base.OnPointerDown(touch);
 		Debug.Log("OnPointerDown(" + touch.position + ")");
-		if(state == State.SceneIndle)
+		if(state == State.Idle)
 		{
 			if (Bear.Instance.interactable) 
 			{

@@ -69,7 +69,7 @@ public class IAPManager : MonoBehaviour, IStoreListener
 			if(Bear.Instance.state == Animal.State.EndArea){
 				lockedAnimals[i].state = Animal.State.EndArea;
 				lockedAnimals[i].FullColor();
-				if(lockedAnimals[i].particleSystem != null) lockedAnimals[i].DoParticles(Animal.BurstParticle.Star);
+				if(lockedAnimals[i].particleSystem != null) lockedAnimals[i].DoParticles(2);
 			}
         }
 
@@ -105,11 +105,11 @@ public class IAPManager : MonoBehaviour, IStoreListener
         {
             if (msgScript == null || msgScript.gameObject == null)
             {
-                msgScript = GenericMessage.ShowMessage(Localization.GetLocalizedString("PurchaseInProgress"));
+                msgScript = GenericMessage.ShowMessage(TextLocalization.GetString("PurchaseInProgress"));
             }
             else
             {
-                msgScript.messageText.text = Localization.GetLocalizedString("PurchaseInProgress");
+                msgScript.messageText.text = TextLocalization.GetString("PurchaseInProgress");
             }
         }
         else
@@ -126,7 +126,7 @@ public class IAPManager : MonoBehaviour, IStoreListener
     {
         if (IsInitialized())
         {
-            Product p = IAPManager.iapStoreController.products.WithID("com.privetec.brownbear.unlockall");
+            UnityEngine.Purchasing.Product p = IAPManager.iapStoreController.products.WithID("com.privetec.brownbear.unlockall");
             if (p != null)
             {
                 bool hasUnlocked = IAPManager.iapStoreController.products.WithID("com.privetec.brownbear.unlockall").hasReceipt;
@@ -142,13 +142,13 @@ public class IAPManager : MonoBehaviour, IStoreListener
             }
             else
             {
-                msgScript = GenericMessage.ShowMessage(Localization.GetLocalizedString("PurchaseFailed"));
+                msgScript = GenericMessage.ShowMessage(TextLocalization.GetString("PurchaseFailed"));
             }
 
         }
         else
         {
-            msgScript = GenericMessage.ShowMessage(Localization.GetLocalizedString("PurchaseFailed"));
+            msgScript = GenericMessage.ShowMessage(TextLocalization.GetString("PurchaseFailed"));
         }
     }
 
@@ -157,11 +157,11 @@ public class IAPManager : MonoBehaviour, IStoreListener
         Debug.Log("!!!!-------------Purchasing All---------------!!!!");
         if (IsInitialized())
         {
-            Product p = IAPManager.iapStoreController.products.WithID("com.privetec.brownbear.unlockall");
+            UnityEngine.Purchasing.Product p = IAPManager.iapStoreController.products.WithID("com.privetec.brownbear.unlockall");
             if (p != null && p.availableToPurchase)
             {
                 purchaseInProgress = true;
-                msgScript = GenericMessage.ShowMessage(Localization.GetLocalizedString("PurchaseInProgress"));
+                msgScript = GenericMessage.ShowMessage(TextLocalization.GetString("PurchaseInProgress"));
                 Debug.Log(string.Format("Purchasing product asychronously: '{0}'", p.definition.id));
                 IAPManager.iapStoreController.InitiatePurchase(p);
             }
@@ -169,14 +169,14 @@ public class IAPManager : MonoBehaviour, IStoreListener
             {
                 Debug.LogError("-----------------------------------!!!!!!!!!!!!!!!!!!-------------------------------------------");
                 Debug.LogError("BuyProductID: FAIL. Not purchasing product, either is not found or is not available for purchase");
-                msgScript = GenericMessage.ShowMessage(Localization.GetLocalizedString("PurchaseFailed"));
+                msgScript = GenericMessage.ShowMessage(TextLocalization.GetString("PurchaseFailed"));
             }
         }
         else
         {
             Debug.LogError("-----------------------------------!!!!!!!!!!!!!!!!!!-------------------------------------------");
             Debug.LogError("-------------------------BuyProductID FAIL. Not initialized.------------------------------------");
-            msgScript = GenericMessage.ShowMessage(Localization.GetLocalizedString("PurchaseFailed"));
+            msgScript = GenericMessage.ShowMessage(TextLocalization.GetString("PurchaseFailed"));
         }
     }
 
@@ -205,11 +205,11 @@ public class IAPManager : MonoBehaviour, IStoreListener
 
         if (msgScript != null)
         {
-            msgScript.messageText.text = failureReason.ToString() + "\n" + Localization.GetLocalizedString("PurchaseFailed");
+            msgScript.messageText.text = failureReason.ToString() + "\n" + TextLocalization.GetString("PurchaseFailed");
         }
         else
         {
-            msgScript = GenericMessage.ShowMessage(failureReason.ToString() + "\n" + Localization.GetLocalizedString("PurchaseFailed"));
+            msgScript = GenericMessage.ShowMessage(failureReason.ToString() + "\n" + TextLocalization.GetString("PurchaseFailed"));
         }
 
         purchaseInProgress = false;

@@ -27,11 +27,11 @@ public class IAPWindow : MonoBehaviour {
 
             if (string.IsNullOrEmpty(localizedPrice))
             {
-                buyAllText.text = Localization.GetLocalizedString("UnlockAll");
+                buyAllText.text = TextLocalization.GetString("UnlockAll");
             }
             else
             {
-                string pattern = Localization.GetLocalizedString("UnlockAllFor");
+                string pattern = TextLocalization.GetString("UnlockAllFor");
                 // "#" in the localized pattern stands for the store's price string.
                 pattern = pattern.Replace("#", localizedPrice);
                 buyAllText.text = pattern;

@@ -16,7 +16,7 @@ public class LocalizedText : MonoBehaviour
 
         // Reapplied each time it is enabled, so a language change shows once the object is shown
         // again.
-        textComponent.text = Localization.GetLocalizedString(key);
+        textComponent.text = TextLocalization.GetString(key);
     }
 
 

@@ -2,7 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 
-public class Ripple : MonoBehaviour
+public partial class Ripple : MonoBehaviour
 {
     public GameObject ripplePrefab;
 
@@ -14,17 +14,14 @@ public class Ripple : MonoBehaviour
 
     int[] animIDs;
 
-    public float rippleDuration = 3;
     public float ripplesPeriod = 1.5f; //turn off if you want it manual
 
     public float rippleScale = 1;
 
-    public float waterLevel;
-
     // Use this for initialization
-    void Start ()
+    void SetUpRipplePool ()
     {
-        // Enough objects to cover overlapping ripples: 3 s / 1.5 s gives 2. The periodic loop
+        // Enough objects to cover overlapping ripples: 2 s / 1.5 s gives 2. The periodic loop
         // starts only when ripplesPeriod is above 0.
         numberOfRipples = Mathf.CeilToInt(rippleDuration / ripplesPeriod);
         addRippleTransforms = new Transform[numberOfRipples];

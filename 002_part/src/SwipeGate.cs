@@ -91,19 +91,19 @@ public class SwipeGate : MonoBehaviour
         {
             case 0:
                 instructionType = GateInstructionType.Left;
-                instructionText.text = Localization.GetLocalizedString(swipeLeftKey);
+                instructionText.text = TextLocalization.GetString(swipeLeftKey);
                 break;
             case 1:
                 instructionType = GateInstructionType.Down;
-                instructionText.text = Localization.GetLocalizedString(swipeDownKey);
+                instructionText.text = TextLocalization.GetString(swipeDownKey);
                 break;
             case 2:
                 instructionType = GateInstructionType.Right;
-                instructionText.text = Localization.GetLocalizedString(swipeRightKey);
+                instructionText.text = TextLocalization.GetString(swipeRightKey);
                 break;
             default:
                 instructionType = GateInstructionType.Up;
-                instructionText.text = Localization.GetLocalizedString(swipeUpKey);
+                instructionText.text = TextLocalization.GetString(swipeUpKey);
                 break;
         }
 
