@@ -471,8 +471,12 @@ namespace UnityEngine
 			Quit = false;
 			MicrophoneSamples = null;
 			MicrophoneFails = false;
+			PersistentDataPath = null;
 			InternetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
 			SystemLanguage = SystemLanguage.English;
+			ScreenWidth = 1024;
+			ScreenHeight = 768;
+			Dpi = 132;
 		}
 
 		/// <summary>Takes an object out of the scene as a prefab: nothing runs on it; its clones are live.</summary>
@@ -589,7 +593,7 @@ namespace UnityEngine
 				foreach (Component c in go.components.ToArray())
 				{
 					if (!(c is MonoBehaviour mb) || c.destroyed || go.destroyed) continue;
-					if (active && !c.awoken) { c.awoken = true; Call(c, "Awake"); }
+					if (active && !c.awoken) { c.awoken = true; Call(c, "Awake"); active = go.activeInHierarchy; }
 					bool on = active && mb.enabled && !c.destroyed;
 					if (on && !c.isOn) { c.isOn = true; Call(c, "OnEnable"); }
 					else if (!on && c.isOn) { c.isOn = false; Call(c, "OnDisable"); }

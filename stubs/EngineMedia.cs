@@ -448,7 +448,7 @@ namespace UnityEngine
         public void Stop() { playing = false; }
 
         public void PlayOneShot(AudioClip clip) { PlayOneShot(clip, 1f); }
-        public void PlayOneShot(AudioClip clip, float volumeScale) { }
+        public void PlayOneShot(AudioClip clip, float volumeScale) { Debug.Log("PlayOneShot " + (clip != null ? clip.name : "null")); }
     }
 
     /// <summary>The device's microphone, fed by EngineHost.MicrophoneSamples (seconds since Start

@@ -96,6 +96,7 @@ namespace UnityEngine.UI
 		public virtual Color color { get { return colorValue; } set { colorValue = value; } }
 		public virtual Material material { get; set; }
 		public RectTransform rectTransform { get { return transform as RectTransform; } }
+		public bool raycastTarget = true;
 
 		/// <summary>Goes straight to the target colour (keeping the alpha unless useAlpha).</summary>
 		public virtual void CrossFadeColor(Color targetColor, float duration, bool ignoreTimeScale, bool useAlpha)

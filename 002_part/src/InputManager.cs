@@ -326,7 +326,7 @@ public class InputManager : MonoBehaviour
 		for (int i = 0; i < graphics.Length; i++)
 		{
 			Graphic graphic = graphics[i];
-			if (graphic == null || graphic.rectTransform == null || !graphic.enabled || !graphic.gameObject.activeInHierarchy)
+			if (graphic == null || graphic.rectTransform == null || !graphic.enabled || !graphic.raycastTarget || !graphic.gameObject.activeInHierarchy)
 			{
 				continue;
 			}
