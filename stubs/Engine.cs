@@ -460,6 +460,8 @@ namespace UnityEngine
 			Engine.pendingLevel = null;
 			levels.Clear();
 			Time.scaledTime = Time.realTime = Time.fixedTime = Engine.levelLoadTime = 0;
+			Engine.lastTapTime = -1;
+			Engine.lastTapCount = 0;
 			Time.timeScale = 1;
 			Time.frameCount = 0;
 			Touches.Clear();

@@ -405,7 +405,8 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>Plays silently: isPlaying holds for the clip's length (for ever when looping).</summary>
+    /// <summary>Plays silently: isPlaying holds for the clip's length (for ever when looping); PlayOneShot
+    /// logs "PlayOneShot" and the clip's name.</summary>
     public class AudioSource : Behaviour
     {
         float startTime;
