@@ -464,6 +464,7 @@ namespace UnityEngine
 			Engine.lastTapCount = 0;
 			Time.timeScale = 1;
 			Time.frameCount = 0;
+			Random.InitState(0);
 			Touches.Clear();
 			KeysDown.Clear();
 			OpenedUrls.Clear();
