@@ -14,7 +14,7 @@ namespace UnityEngine
 	public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
 	public enum Space { World, Self }
 	public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
-	public enum KeyCode { None, Escape, Space, Return, Backspace, Mouse0, Mouse1 }
+	public enum KeyCode { None, Escape }
 	public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
 	public enum SystemLanguage
 	{
@@ -188,16 +188,12 @@ namespace UnityEngine
 		{
 			Engine.SendMessage(new[] { this }, methodName, value, options);
 		}
-		public void SendMessage(string methodName, SendMessageOptions options) { SendMessage(methodName, null, options); }
 		public void BroadcastMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
 		{
 			Engine.SendMessage(transform.Hierarchy().Select(t => t.gameObject).Where(g => g.activeInHierarchy).ToArray(), methodName, value, options);
 		}
 
-		public static GameObject Find(string name) { return Engine.objects.FirstOrDefault(g => g.name == name && g.activeInHierarchy); }
 		public static GameObject FindGameObjectWithTag(string tag) { return Engine.objects.FirstOrDefault(g => g.tag == tag && g.activeInHierarchy); }
-		public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
-		public static GameObject[] FindGameObjectsWithTag(string tag) { return Engine.objects.Where(g => g.tag == tag && g.activeInHierarchy).ToArray(); }
 	}
 
 	public class Component : Object
@@ -234,15 +230,8 @@ namespace UnityEngine
 			return null;
 		}
 		public T GetComponentInParent<T>() { return (T)(object)GetComponentInParent(typeof(T)); }
-		public T[] GetComponentsInParent<T>()
-		{
-			List<T> found = new List<T>();
-			for (Transform t = transform; t != null; t = t.parentTransform) found.AddRange(t.gameObject.GetComponents<T>());
-			return found.ToArray();
-		}
 
 		public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) { owner.SendMessage(methodName, value, options); }
-		public void BroadcastMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) { owner.BroadcastMessage(methodName, value, options); }
 	}
 
 	public class Behaviour : Component
@@ -262,13 +251,11 @@ namespace UnityEngine
 		internal float seconds;
 		public WaitForSeconds(float seconds) { this.seconds = seconds; }
 	}
-	public class WaitForEndOfFrame : YieldInstruction { }
 
 	public sealed class Coroutine : YieldInstruction
 	{
 		internal IEnumerator routine;
 		internal MonoBehaviour owner;
-		internal string methodName;
 		internal bool done;
 		internal object waitingFor;
 		internal float resumeAt;
@@ -279,21 +266,11 @@ namespace UnityEngine
 	{
 		public static void print(object message) { Debug.Log(message); }
 
-		public Coroutine StartCoroutine(IEnumerator routine) { return Engine.StartCoroutine(this, routine, null); }
-		public Coroutine StartCoroutine(string methodName, object value = null)
-		{
-			MethodInfo m = Engine.FindMethod(GetType(), methodName, value == null ? 0 : 1);
-			return Engine.StartCoroutine(this, (IEnumerator)m.Invoke(this, value == null ? null : new[] { value }), methodName);
-		}
+		public Coroutine StartCoroutine(IEnumerator routine) { return Engine.StartCoroutine(this, routine); }
 		public void StopCoroutine(IEnumerator routine) { Engine.StopCoroutines(c => c.owner == this && c.routine == routine); }
 		public void StopCoroutine(Coroutine routine) { Engine.StopCoroutines(c => c == routine); }
-		public void StopCoroutine(string methodName) { Engine.StopCoroutines(c => c.owner == this && c.methodName == methodName); }
 		public void StopAllCoroutines() { Engine.StopCoroutines(c => c.owner == this); }
 
-		public void Invoke(string methodName, float time) { Engine.invokes.Add(new Engine.PendingInvoke { target = this, method = methodName, at = Time.time + time }); }
-		public void CancelInvoke() { Engine.invokes.RemoveAll(i => i.target == this); }
-		public void CancelInvoke(string methodName) { Engine.invokes.RemoveAll(i => i.target == this && i.method == methodName); }
-		public bool IsInvoking(string methodName) { return Engine.invokes.Any(i => i.target == this && i.method == methodName); }
 	}
 
 	public static class Time
@@ -304,10 +281,7 @@ namespace UnityEngine
 		public static float fixedDeltaTime = 0.02f;
 		public static float time { get { return inFixedStep ? fixedTime : scaledTime; } }
 		public static float deltaTime { get { return inFixedStep ? fixedDeltaTime : EngineHost.FrameStep * timeScale; } }
-		public static float unscaledDeltaTime { get { return EngineHost.FrameStep; } }
-		public static float unscaledTime { get { return realTime; } }
 		public static float realtimeSinceStartup { get { return realTime; } }
-		public static float timeSinceLevelLoad { get { return scaledTime - Engine.levelLoadTime; } }
 		public static int frameCount { get; internal set; }
 	}
 
@@ -325,7 +299,6 @@ namespace UnityEngine
 		public static void LogError(object message) { Write("Error", message); }
 		public static void LogException(Exception exception) { Write("Error", exception); }
 		public static void DrawLine(Vector3 start, Vector3 end, Color color = default(Color), float duration = 0) { }
-		public static void DrawRay(Vector3 start, Vector3 dir, Color color = default(Color), float duration = 0) { }
 		public static void Break() { }
 	}
 
@@ -342,11 +315,8 @@ namespace UnityEngine
 	{
 		public static int touchCount { get { return EngineHost.Touches.Count; } }
 		public static Touch GetTouch(int index) { return EngineHost.Touches[index]; }
-		public static Touch[] touches { get { return EngineHost.Touches.ToArray(); } }
 		public static Vector3 mousePosition { get { return EngineHost.Touches.Count > 0 ? (Vector3)EngineHost.Touches[0].position : Engine.lastMousePosition; } }
 		public static bool GetMouseButton(int button) { return button < EngineHost.Touches.Count; }
-		public static bool GetMouseButtonDown(int button) { return button == 0 && EngineHost.Touches.Count > 0 && EngineHost.Touches[0].phase == TouchPhase.Began; }
-		public static bool GetMouseButtonUp(int button) { return button == 0 && EngineHost.Touches.Count > 0 && EngineHost.Touches[0].phase == TouchPhase.Ended; }
 		public static bool GetKeyDown(KeyCode key) { return EngineHost.KeysDown.Contains(key); }
 		public static Vector3 acceleration { get { return EngineHost.Acceleration; } }
 	}
@@ -383,20 +353,14 @@ namespace UnityEngine
 		public static bool HasKey(string key) { return values.ContainsKey(key); }
 		public static int GetInt(string key, int defaultValue = 0) { return Get(key, defaultValue); }
 		public static void SetInt(string key, int value) { values[key] = value; }
-		public static float GetFloat(string key, float defaultValue = 0) { return Get(key, defaultValue); }
-		public static void SetFloat(string key, float value) { values[key] = value; }
 		public static string GetString(string key, string defaultValue = "") { return Get(key, defaultValue); }
 		public static void SetString(string key, string value) { values[key] = value; }
-		public static void DeleteKey(string key) { values.Remove(key); }
 		public static void DeleteAll() { values.Clear(); }
-		public static void Save() { }
 	}
 
 	public static class Resources
 	{
 		static readonly string[] TextExtensions = { ".xml", ".txt", ".json", ".bytes", ".csv" };
-		public static Object Load(string path) { return Load(path, typeof(Object)); }
-		public static T Load<T>(string path) where T : Object { return (T)Load(path, typeof(T)); }
 		public static Object Load(string path, Type systemTypeInstance)
 		{
 			string folder = Path.GetDirectoryName(Path.Combine(EngineHost.ResourcesPath, path));
@@ -456,10 +420,9 @@ namespace UnityEngine
 			Engine.coroutines.Clear();
 			Engine.pendingDestroys.Clear();
 			Engine.timedDestroys.Clear();
-			Engine.invokes.Clear();
 			Engine.pendingLevel = null;
 			levels.Clear();
-			Time.scaledTime = Time.realTime = Time.fixedTime = Engine.levelLoadTime = 0;
+			Time.scaledTime = Time.realTime = Time.fixedTime = 0;
 			Engine.lastTapTime = -1;
 			Engine.lastTapCount = 0;
 			Time.timeScale = 1;
@@ -541,15 +504,12 @@ namespace UnityEngine
 	/// <summary>The engine's loop and object bookkeeping.</summary>
 	internal static class Engine
 	{
-		internal class PendingInvoke { public MonoBehaviour target; public string method; public float at; }
-
 		internal static List<GameObject> objects = new List<GameObject>();
 		internal static List<Coroutine> coroutines = new List<Coroutine>();
 		internal static List<Object> pendingDestroys = new List<Object>();
 		internal static List<KeyValuePair<float, Object>> timedDestroys = new List<KeyValuePair<float, Object>>();
-		internal static List<PendingInvoke> invokes = new List<PendingInvoke>();
 		internal static string pendingLevel;
-		internal static float levelLoadTime, lastTapTime = -1;
+		internal static float lastTapTime = -1;
 		internal static int lastTapCount;
 		internal static Vector3 lastMousePosition;
 		static Dictionary<(Type, string, int), MethodInfo> methods = new Dictionary<(Type, string, int), MethodInfo>();
@@ -568,7 +528,7 @@ namespace UnityEngine
 			MethodInfo m = FindMethod(c.GetType(), message, 0);
 			if (m == null) return;
 			object result = Invoke(m, c, null);
-			if (result is IEnumerator routine && c is MonoBehaviour mb) StartCoroutine(mb, routine, null);
+			if (result is IEnumerator routine && c is MonoBehaviour mb) StartCoroutine(mb, routine);
 		}
 
 		internal static object Invoke(MethodInfo m, object target, object[] args)
@@ -605,9 +565,9 @@ namespace UnityEngine
 			}
 		}
 
-		internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine, string methodName)
+		internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
 		{
-			Coroutine c = new Coroutine { routine = routine, owner = owner, methodName = methodName };
+			Coroutine c = new Coroutine { routine = routine, owner = owner };
 			if (!owner.gameObject.activeInHierarchy)
 			{
 				Debug.LogError("Coroutine couldn't be started because the the game object '" + owner.name + "' is inactive!");
@@ -659,11 +619,6 @@ namespace UnityEngine
 			Time.inFixedStep = false;
 			RunStarts();
 			Broadcast("Update");
-			foreach (PendingInvoke i in invokes.Where(i => i.at <= Time.time).ToArray())
-			{
-				invokes.Remove(i);
-				if (i.target) Invoke(FindMethod(i.target.GetType(), i.method, 0), i.target, null);
-			}
 			foreach (Coroutine c in coroutines.ToArray())
 				if (!c.done && c.steppedFrame != Time.frameCount && c.owner && Ready(c)) Advance(c);
 			Broadcast("LateUpdate");
@@ -724,7 +679,6 @@ namespace UnityEngine
 			if (c.isOn) { c.isOn = false; Call(c, "OnDisable"); }
 			if (c.awoken) Call(c, "OnDestroy");
 			if (c is MonoBehaviour mb) StopCoroutines(r => r.owner == mb);
-			invokes.RemoveAll(i => i.target == c);
 			c.destroyed = true;
 		}
 
@@ -733,7 +687,6 @@ namespace UnityEngine
 			string name = pendingLevel;
 			pendingLevel = null;
 			foreach (GameObject go in objects.Where(g => g.transform.parentTransform == null && !g.keptOnLoad && !g.isAsset).ToArray()) DestroyNow(go);
-			levelLoadTime = Time.scaledTime;
 			if (EngineHost.levels.TryGetValue(name, out Action build)) build();
 			else Debug.LogError("Scene '" + name + "' couldn't be loaded because it has not been added to the build settings");
 		}
@@ -756,7 +709,7 @@ namespace UnityEngine
 					if (m == null) continue;
 					received = true;
 					object result = Invoke(m, c, null);
-					if (result is IEnumerator routine) StartCoroutine((MonoBehaviour)c, routine, null);
+					if (result is IEnumerator routine) StartCoroutine((MonoBehaviour)c, routine);
 				}
 			if (!received && options == SendMessageOptions.RequireReceiver)
 				Debug.LogError("SendMessage " + methodName + " has no receiver!");
