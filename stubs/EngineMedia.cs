@@ -159,7 +159,6 @@ namespace UnityEngine
         }
 
         public Color[] GetPixels() { return (Color[])pixels.Clone(); }
-        public Color GetPixel(int x, int y) { return pixels[Mathf.Clamp(y, 0, height - 1) * width + Mathf.Clamp(x, 0, width - 1)]; }
         public void Apply() { }
     }
 

@@ -16,8 +16,6 @@ namespace UnityEngine.Events
 	{
 		internal List<Delegate> calls = new List<Delegate>();
 
-		public void RemoveAllListeners() { calls.Clear(); }
-
 		/// <summary>The listeners at the time of the call: one added while invoking runs next time.</summary>
 		internal Delegate[] Snapshot() { return calls.ToArray(); }
 	}
@@ -26,7 +24,6 @@ namespace UnityEngine.Events
 	public class UnityEvent : UnityEventBase
 	{
 		public void AddListener(UnityAction call) { calls.Add(call); }
-		public void RemoveListener(UnityAction call) { calls.RemoveAll(c => c.Equals(call)); }
 		public void Invoke()
 		{
 			foreach (Delegate call in Snapshot()) ((UnityAction)call)();
@@ -37,7 +34,6 @@ namespace UnityEngine.Events
 	public abstract class UnityEvent<T0> : UnityEventBase
 	{
 		public void AddListener(UnityAction<T0> call) { calls.Add(call); }
-		public void RemoveListener(UnityAction<T0> call) { calls.RemoveAll(c => c.Equals(call)); }
 		public void Invoke(T0 arg0)
 		{
 			foreach (Delegate call in Snapshot()) ((UnityAction<T0>)call)(arg0);
@@ -53,7 +49,6 @@ namespace UnityEngine
 	{
 		public float alpha = 1;
 		public bool interactable = true;
-		public bool blocksRaycasts = true;
 	}
 
 	public class RectOffset
