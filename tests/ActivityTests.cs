@@ -136,6 +136,16 @@ public class ActivityTests : EngineTest
 		Assert.Empty(EngineHost.Errors);
 	}
 
+	/// <summary>A tap on an animal in the line sings and does not start its activity again.</summary>
+	static void FollowerTapSings(Animal animal, Collider collider)
+	{
+		TapOn(collider);
+		Assert.True(animal.animator.GetBool("OneShot"));
+		Assert.NotNull(animal.noteParentTransform.GetComponentInChildren<NoteParticle>());
+		Assert.Equal(Animal.State.Following, animal.state);
+		Assert.True(bear.interactable);
+	}
+
 	/// <summary>Taps the animal and waits until the bear has come and the camera has swooped in.</summary>
 	static void Approach(Collider collider, Transform camRef)
 	{
@@ -149,8 +159,6 @@ public class ActivityTests : EngineTest
 	{
 		return Make<Bird>("Bird", new Vector3(1.5f, 1.5f, 0), 270, b =>
 		{
-			b.state = Animal.State.Following;
-			b.followScript.targetXPosition = 1.5f;
 			b.mainCollider = b.GetComponent<Collider>();
 			b.camRefTransform = Pose(b.transform.position);
 			b.treeCollider = Obj("Tree", null, new Vector3(1.5f, 1.5f, 1)).AddComponent<BoxCollider>();
@@ -186,6 +194,7 @@ public class ActivityTests : EngineTest
 		EngineHost.Run(2);
 		Near(new Vector3(bird.followScript.targetXPosition, bird.flightHeight, 0), bird.transform.position);
 		Assert.False(hand.activeSelf);
+		FollowerTapSings(bird, bird.mainCollider);
 
 		bird.EndAreaSequnce();
 		Assert.Same(bird.endSeqRefTransform, bird.transform.parent);
@@ -382,8 +391,6 @@ public class ActivityTests : EngineTest
 		Scene();
 		Frog frog = Make<Frog>("Frog", new Vector3(6, 0, 3), 270, f =>
 		{
-			f.state = Animal.State.Following;
-			f.followScript.targetXPosition = 6;
 			f.camRefTransform = Pose(f.transform.position);
 			f.waterlilyTransforms = new[] { 7, 8, 9 }.Select(x => Obj("Lily", null, new Vector3(x, 0, 3)).transform).ToArray();
 			f.pondCamRefTransforms = new[] { 6, 7, 8, 9 }.Select(x => Pose(new Vector3(x, 0, 3))).ToArray();
@@ -413,6 +420,7 @@ public class ActivityTests : EngineTest
 		Near(frog.finalShoreTransform.position, frog.transform.position);
 		Assert.Equal(new[] { "p1", "plop", "p2", "plop", "p3", "plop", "p3" }, Shots());
 		Joined(frog);
+		FollowerTapSings(frog, body);
 		bear.WalkToPoint(bear.transform.position + Vector3.right * 6);
 		EngineHost.Run(7);
 		Assert.True(frog.transform.position.x > 9);

@@ -103,13 +103,13 @@ public class Bird : Animal
 	{
 		base.OnPointerDown (touch);
 
-		if (state == State.Following)
+		if (state == State.Idle)
 		{
 			if (Bear.Instance.interactable)
 			{
 				LookingManager.Instance.Reset ();
 				LookingManager.Instance.mainObjectOfInterest = gameObject.transform;
-				// The hint counts as figured out on any tap while following, even when the bear
+				// The hint counts as figured out on any tap while idle, even when the bear
 				// cannot approach.
 				Bear.Instance.ApproachAnimal (transform,BearApproached);
 			}

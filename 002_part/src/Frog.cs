@@ -100,7 +100,7 @@ public class Frog : Animal {
 		Debug.Log("OnPointerDown(" + touch.position + ")");
 		
 		// Start the coloring activity
-		if (state == State.Following && Bear.Instance.interactable) {
+		if (state == State.Idle && Bear.Instance.interactable) {
 			LookingManager.Instance.Reset();
 			LookingManager.Instance.mainObjectOfInterest = gameObject.transform;
 			// Since his is an animal with a main game mechanic, have the bear go to him before starting the activity
