@@ -117,7 +117,6 @@ public class SceneryTests : EngineTest
 		Ripple pond = Obj("Pond", null, new Vector3(1, 2, 3)).AddComponent<Ripple>();
 		pond.ripplePrefab = EngineHost.MakePrefab(rings);
 		Ripple wake = Obj("Wake", null, Vector3.zero).AddComponent<Ripple>();
-		wake.ripplesPeriod = 0;
 		Renderer add = Rend(Obj("A", wake.transform, Vector3.zero));
 		wake.addRippleTransform = add.transform;
 		wake.multiplyRippleTransform = Rend(Obj("M", wake.transform, Vector3.zero)).transform;
@@ -144,6 +143,7 @@ public class SceneryTests : EngineTest
 			Assert.InRange(add.material.GetColor("_TintColor").a, 0.2f, 0.25f);
 		}
 		Assert.False(add.enabled);
+		Assert.Empty(EngineHost.Errors);
 	}
 
 	[Fact]

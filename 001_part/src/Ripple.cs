@@ -29,9 +29,9 @@ public partial class Ripple : MonoBehaviour
 	{
 		// Every ripple is pinned to waterLevel height, whatever Y value the caller passes.
 		transform.position = new Vector3(transform.position.x, waterLevel, transform.position.z);
-		// The pool of periodic ripples is set up only when ripplesPeriod is above 0, and the
-		// circle and trail pair only when its transforms are given.
-		if (ripplesPeriod > 0)
+		// The pool of periodic ripples is set up only when ripplePrefab is given, and the circle
+		// and trail pair only when its transforms are given.
+		if (ripplePrefab != null)
 			SetUpRipplePool();
 		if (addRippleTransform == null)
 			return;
