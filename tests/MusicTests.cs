@@ -34,12 +34,13 @@ public class MusicTests : EngineTest
 		Assert.False(music.audioSource.isPlaying);
 		Assert.Equal(music.partyAudioSource.time, loop.time, 3);
 
-		// A newer fade of the same source takes over.
+		// A newer fade of the same source takes over; joined loops follow the effects' volume.
 		music.FadeAudioTo(music.sfxAudioSource, 0, 1);
 		EngineHost.Run(.5f);
 		music.FadeAudioTo(music.sfxAudioSource, .6f, .25f);
 		EngineHost.Run(1);
 		Assert.Equal(.6f, music.sfxAudioSource.volume);
+		Assert.Equal(.6f, loop.volume);
 		Assert.Empty(EngineHost.Errors);
 	}
 }

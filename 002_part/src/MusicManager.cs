@@ -32,6 +32,8 @@ public class MusicManager : MonoBehaviour
 
 	Dictionary<AudioSource, int> fadeAudioIDs = new Dictionary<AudioSource, int>();
 
+	List<AudioSource> loopSources = new List<AudioSource>();
+
 	void Awake()
 	{
 		Instance = this;
@@ -42,6 +44,15 @@ public class MusicManager : MonoBehaviour
 		if (audioSource != null && audioSource.clip != null && !audioSource.isPlaying)
 		{
 			audioSource.Play();
+		}
+	}
+
+	void Update()
+	{
+		// The joined loops follow the effects' volume, which only the recording panel ducks.
+		for (int i = 0; i < loopSources.Count; i++)
+		{
+			loopSources[i].volume = sfxAudioSource.volume;
 		}
 	}
 
@@ -105,8 +116,8 @@ public class MusicManager : MonoBehaviour
 
 	/// <summary>
 	/// The animal's loop joins the music on a source of its own: looping, started at the time
-	/// position of the music playing so it stays in step. The animal shows its note for one pass
-	/// of the loop.
+	/// position of the music playing so it stays in step, at the effects' volume. The animal shows
+	/// its note for one pass of the loop.
 	/// </summary>
 	public void AddClipToMusic(string loopClipName, Animal animal)
 	{
@@ -119,6 +130,7 @@ public class MusicManager : MonoBehaviour
 		AudioSource loopSource = gameObject.AddComponent<AudioSource>();
 		loopSource.clip = clip;
 		loopSource.loop = true;
+		loopSources.Add(loopSource);
 		loopSource.Play();
 		AudioSource music = GetMusicPlaying();
 		if (music != null && clip.length > 0)
