@@ -2,7 +2,9 @@
 // IAPManager and IAPWindow call it. A billing stand-in: no store is reached and nothing is paid.
 // - UnityPurchasing.Initialize answers on the next frame, like a platform store: OnInitialized with the
 //   products the builder was given (each available to purchase, no receipt, no price), or
-//   OnInitializeFailed(NoProductsAvailable) when it was given none.
+//   OnInitializeFailed(NoProductsAvailable) when it was given none. While the device is offline
+//   (Application.internetReachability is NotReachable) it does not answer; it answers on the first
+//   frame the device is online.
 // - IStoreController.InitiatePurchase answers on the next frame: unpaid (OnPurchaseFailed with
 //   PaymentDeclined), ProductUnavailable for a product the store does not know, ExistingPurchasePending
 //   while another purchase is unanswered.
@@ -215,7 +217,7 @@ namespace UnityEngine.Purchasing
             foreach (ProductDefinition definition in builder.products)
                 products.Add(new Product(definition));
 
-            StoreAnswers.Queue(false, () =>
+            StoreAnswers.Queue(() => Application.internetReachability == NetworkReachability.NotReachable, () =>
             {
                 if (products.Count == 0)
                 {
@@ -254,18 +256,18 @@ namespace UnityEngine.Purchasing
         {
             if (product == null || !all.Contains(product))
             {
-                StoreAnswers.Queue(false, () => Fail(product, PurchaseFailureReason.ProductUnavailable));
+                StoreAnswers.Queue(() => false, () => Fail(product, PurchaseFailureReason.ProductUnavailable));
                 return;
             }
             if (purchasing != null)
             {
-                StoreAnswers.Queue(false, () => Fail(product, PurchaseFailureReason.ExistingPurchasePending));
+                StoreAnswers.Queue(() => false, () => Fail(product, PurchaseFailureReason.ExistingPurchasePending));
                 return;
             }
 
             purchasing = product;
             Debug.Log("UnityPurchasing: purchase of '" + product.definition.id + "' started");
-            StoreAnswers.Queue(true, () =>
+            StoreAnswers.Queue(() => UnityPurchasing.HoldPurchases, () =>
             {
                 purchasing = null;
                 if (UnityPurchasing.PayNextPurchases)
@@ -291,16 +293,16 @@ namespace UnityEngine.Purchasing
 
     /// <summary>
     /// The store's answers, given on a later frame by an object of the scene ("UnityPurchasing store")
-    /// that removes itself once nothing is left to answer.
+    /// that removes itself once nothing is left to answer. An answer waits while its hold is true.
     /// </summary>
     internal class StoreAnswers : MonoBehaviour
     {
         private static StoreAnswers current;
 
         private readonly List<Action> answers = new List<Action>();
-        private readonly List<bool> isPurchase = new List<bool>();
+        private readonly List<Func<bool>> holds = new List<Func<bool>>();
 
-        internal static void Queue(bool purchase, Action answer)
+        internal static void Queue(Func<bool> hold, Action answer)
         {
             if (current == null)
             {
@@ -309,7 +311,7 @@ namespace UnityEngine.Purchasing
                 current = go.AddComponent<StoreAnswers>();
             }
             current.answers.Add(answer);
-            current.isPurchase.Add(purchase);
+            current.holds.Add(hold);
         }
 
         void Update()
@@ -319,14 +321,14 @@ namespace UnityEngine.Purchasing
             int i = 0;
             while (i < count)
             {
-                if (isPurchase[i] && UnityPurchasing.HoldPurchases)
+                if (holds[i]())
                 {
                     i++;
                     continue;
                 }
                 Action answer = answers[i];
                 answers.RemoveAt(i);
-                isPurchase.RemoveAt(i);
+                holds.RemoveAt(i);
                 count--;
                 answer();
             }

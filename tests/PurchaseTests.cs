@@ -118,8 +118,6 @@ public class PurchaseTests : EngineTest
 	{
 		Shop();
 		IAPManager iap = IAPManager.Instance;
-		iap.TappedOnRestore();
-		Assert.Equal("The purchase could not be completed.", Message());
 		Frames(2);
 		UnityPurchasing.SetPrice(UnlockAll, "0,99 €");
 		Duck duck = TapLocked();
@@ -141,6 +139,28 @@ public class PurchaseTests : EngineTest
 		Assert.Equal(Animal.State.Locked, duck.state);
 		Assert.Equal(0, PlayerPrefs.GetInt("IsUnlockedAll"));
 		UnityPurchasing.SetPrice(UnlockAll, null);
+	}
+
+	[Fact]
+	public void OfflineTheStoreDoesNotAnswerSoNothingCanBeBoughtUntilTheDeviceIsOnline()
+	{
+		EngineHost.InternetReachability = NetworkReachability.NotReachable;
+		Shop();
+		Frames(5);
+		IAPManager iap = IAPManager.Instance;
+		TapLocked();
+		iap.TappedOnRestore();
+		Assert.Equal("The purchase could not be completed.", Message());
+		Assert.Null(Object.FindObjectOfType<SwipeGate>());
+		PassGate(iap.TappedOnUnlockAll);
+		GenericMessage[] messages = Object.FindObjectsOfType<GenericMessage>();
+		Assert.Equal(2, messages.Length);
+		Assert.All(messages, m => Assert.Equal("The purchase could not be completed.", m.messageText.text));
+
+		EngineHost.InternetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+		Frames(1);
+		iap.TappedOnRestore();
+		Assert.NotNull(Object.FindObjectOfType<SwipeGate>());
 	}
 
 	[Fact]
