@@ -203,7 +203,8 @@ public static class Level
 	}
 
 	/// <summary>The duck facing the camera, with its body and head to colour (their colliders on
-	/// while colouring), the bear's approach point, the camera's close-up pose and its hint icon.</summary>
+	/// while colouring), the bear's approach point, the camera's close-up pose and its hint icon
+	/// (on the menu canvas made before it).</summary>
 	public static Duck MakeDuck(Vector3 position)
 	{
 		GameObject go = NewObject("Duck", null, position);
@@ -213,8 +214,9 @@ public static class Level
 		main.center = new Vector3(0, 0.4f, 0);
 		main.size = new Vector3(0.8f, 0.8f, 0.8f);
 		Follower follower = go.AddComponent<Follower>();
-		follower.hintIconGO = NewUIObject("HintIcon", go.transform);
-		follower.hintIconGO.transform.localPosition = new Vector3(0, 1.5f, 0);
+		// The hint icon is on the menu canvas, hidden, above where the level's duck stands at the party.
+		follower.hintIconGO = NewUIObject("HintIcon", UIMenu.Instance.canvasRect);
+		((RectTransform)follower.hintIconGO.transform).anchoredPosition = new Vector2(643, 427);
 		follower.hintIconGO.SetActive(false);
 
 		Duck duck = go.AddComponent<Duck>();

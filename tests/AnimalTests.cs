@@ -236,6 +236,7 @@ public class AnimalTests : EngineTest
 		Assert.False(hints.recordHintPopupButtons[0].interactable);
 		EngineHost.Run(3.5f);
 		Assert.True(hints.recordHintPopupButtons[0].interactable);
+		Assert.Equal(((RectTransform)duck.followScript.hintIconGO.transform).anchoredPosition, hints.handIcon.rectTransform.anchoredPosition);
 
 		hints.StopPopupCoroutine();
 		hints.recordingHintPopup.SetActive(false);
