@@ -303,7 +303,8 @@ namespace UnityEngine
         public Vector3[] corners { get { return (Vector3[])points.Clone(); } }
     }
 
-    /// <summary>The nav mesh is flat and open: a path is the straight line from the agent's foot.</summary>
+    /// <summary>The nav mesh is flat at y 0 and open: a path is the straight line from the agent's foot
+    /// to the target, both put on the mesh.</summary>
     public class NavMeshAgent : Behaviour
     {
         public float speed = 3.5f;
@@ -312,6 +313,7 @@ namespace UnityEngine
         public bool CalculatePath(Vector3 targetPosition, NavMeshPath path)
         {
             Vector3 foot = transform.position - transform.up * baseOffset;
+            foot.y = targetPosition.y = 0;
             path.points = new Vector3[] { foot, targetPosition };
             return true;
         }

@@ -182,7 +182,7 @@ public class ActivityTests : EngineTest
 		}
 
 		Approach(bird.mainCollider, bird.camRefTransform);
-		Near(bird.transform.position + bird.transform.forward * 2, bear.transform.position, 0.05f);
+		Near(Vector3.Scale(bird.transform.position + bird.transform.forward * 2, new Vector3(1, 0, 1)), bear.transform.position, 0.05f);
 		Assert.False(bird.treeCollider.enabled);
 		Assert.True(HintManager.Instance.AnimalTapFiguredOut);
 		foreach (Collider part in bird.revealColliders)

@@ -117,7 +117,8 @@ public class WorldTests : EngineTest
 		Close(new Vector3(-1, 1, 1), LookingManager.Instance.PointOfInterest);
 		EngineHost.TouchUp(0);
 		EngineHost.Run(6);
-		Assert.InRange(Vector3.Distance(wall, bear.transform.position), 0.95f, 1);
+		Assert.InRange(Vector3.Distance(new Vector3(-1, 0, 5), bear.transform.position), 0.95f, 1);
+		Assert.Equal(0, bear.transform.position.y);
 	}
 
 	[Fact]
@@ -139,7 +140,8 @@ public class WorldTests : EngineTest
 		Vector2 p = On(new Vector3(1, 0, 0));
 		Tap(p.x, p.y);
 		EngineHost.Run(3);
-		Assert.InRange(Vector3.Distance(new Vector3(1, 1, 0), bear.transform.position), 0.95f, 1);
+		Assert.InRange(Vector3.Distance(new Vector3(1, 0, 0), bear.transform.position), 0.95f, 1);
+		Assert.Equal(0, bear.transform.position.y);
 		Assert.Equal(0, bear.animator.GetFloat("speed"));
 
 		p = On(post.transform.position);
