@@ -659,8 +659,11 @@ namespace UnityEngine
 			if (ReferenceEquals(o, null) || o.destroyed) return;
 			if (o is GameObject go)
 			{
-				foreach (Transform t in go.transform.Hierarchy().Reverse().ToArray())
-					foreach (Component c in t.gameObject.components.ToArray()) DestroyComponent(c);
+				// Every enabled script of the object and its children is disabled while all still exist;
+				// then all are destroyed.
+				Component[] all = go.transform.Hierarchy().Reverse().SelectMany(t => t.gameObject.components).ToArray();
+				foreach (Component c in all) if (c.isOn) { c.isOn = false; Call(c, "OnDisable"); }
+				foreach (Component c in all) DestroyComponent(c);
 				go.transform.SetParent(null, false);
 				foreach (Transform t in go.transform.Hierarchy().ToArray()) { t.gameObject.destroyed = true; objects.Remove(t.gameObject); }
 			}

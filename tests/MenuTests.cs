@@ -64,7 +64,8 @@ public class MenuTests : EngineTest
 		Assert.False(queue.confirmQuitDialogue.activeSelf);
 		Assert.Equal(1, Time.timeScale);
 
-		b.SetActive(false);
+		Object.Destroy(b);
+		Frames(1);
 		Escape();
 		Assert.Equal(3, pressed.Count);
 		Assert.True(queue.confirmQuitDialogue.activeSelf);
