@@ -1,4 +1,5 @@
 using UnityEngine;
+using UnityEngine.Events;
 using UnityEngine.UI;
 
 /// <summary>
@@ -73,7 +74,7 @@ public static class Level
 	}
 
 	/// <summary>The menu canvas (screen pixels, origin bottom left) with the recording trigger's
-	/// mic, the recording panel and the delete button; the hidden parts start inactive.</summary>
+	/// mic, the recording panel and the delete button (top right); the hidden parts start inactive.</summary>
 	public static UIMenu MakeUI()
 	{
 		GameObject go = NewUIObject("Canvas", null);
@@ -86,13 +87,14 @@ public static class Level
 		ui.recordingTriggerMicImage.gameObject.SetActive(false);
 		ui.recordingPanel = (RectTransform)NewUIObject("RecordingPanel", go.transform).transform;
 		ui.recordingPanel.gameObject.SetActive(false);
-		ui.deleteAllCustomAudioButton = NewUIObject("DeleteAllCustomAudio", go.transform).AddComponent<Button>();
+		ui.deleteAllCustomAudioButton = NewButton("DeleteAllCustomAudio", go.transform, new Vector2(964, 708), () => GameController.Instance.DeleteAllCustomAudio());
 		ui.deleteAllCustomAudioButton.interactable = false;
 		go.SetActive(true);
 		return ui;
 	}
 
-	/// <summary>The hand, circles, mic and recording hint popup the hints drive, all hidden.</summary>
+	/// <summary>The hand, circles, mic and recording hint popup (its OK button at the bottom middle)
+	/// the hints drive, all hidden.</summary>
 	public static HintManager MakeHints(UIMenu ui)
 	{
 		GameObject go = NewUIObject("Hints", null);
@@ -111,7 +113,7 @@ public static class Level
 		hints.recordingTapAndHoldFeedbackGO.AddComponent<AnimateIn>();
 		hints.recordingTapAndHoldRadialImage = NewUIObject("Radial", hints.recordingTapAndHoldFeedbackGO.transform).AddComponent<Image>();
 		hints.endMicStateRectTransform = (RectTransform)NewUIObject("EndMicState", popup.transform).transform;
-		hints.recordHintPopupButtons = new[] { NewUIObject("OK", popup.transform).AddComponent<Button>() };
+		hints.recordHintPopupButtons = new[] { NewButton("OK", popup.transform, new Vector2(512, 200), () => { hints.StopPopupCoroutine(); popup.SetActive(false); }) };
 		hints.recordingTapAndHoldFeedbackGO.SetActive(false);
 		popup.SetActive(false);
 		go.transform.SetParent(ui.canvasRect, false);
@@ -315,6 +317,17 @@ public static class Level
 		if (parent == null) go.SetActive(false);
 		else go.transform.SetParent(parent, false);
 		return go;
+	}
+
+	/// <summary>A button with its image at the canvas position, pressed by a tap on it.</summary>
+	static Button NewButton(string name, Transform parent, Vector2 position, UnityAction onClick)
+	{
+		GameObject go = NewUIObject(name, parent);
+		go.AddComponent<Image>();
+		((RectTransform)go.transform).anchoredPosition = position;
+		Button button = go.AddComponent<Button>();
+		button.onClick.AddListener(onClick);
+		return button;
 	}
 
 	static T Hidden<T>(T component) where T : Component

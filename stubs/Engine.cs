@@ -618,6 +618,7 @@ namespace UnityEngine
 			}
 			Time.inFixedStep = false;
 			RunStarts();
+			UI.EventSystem.Step();
 			Broadcast("Update");
 			foreach (Coroutine c in coroutines.ToArray())
 				if (!c.done && c.steppedFrame != Time.frameCount && c.owner && Ready(c)) Advance(c);

@@ -1,9 +1,11 @@
 // Stand-in for Unity's UI (UnityEngine.UI), its events (UnityEngine.Events) and the UI parts of the
 // engine (Canvas, CanvasGroup, RectTransformUtility), as of Unity 5.x. Nothing is drawn or laid out:
 // values the scripts set are kept and can be read back. A graphic's cross-fade sets its colour at
-// once; a selectable transitions to its state when enabled and when its properties change.
+// once; a selectable transitions to its state when enabled and when its properties change. The event
+// system presses a Button tapped on its graphic.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine.Events;
 
 namespace UnityEngine.Events
@@ -261,5 +263,41 @@ namespace UnityEngine.UI
 	{
 		public float minWidth { get; set; } = -1;
 		public float minHeight { get; set; } = -1;
+	}
+
+	/// <summary>
+	/// The event system's part that the scripts rely on: a finger that goes down and comes up on the
+	/// same topmost raycast-target graphic presses the interactable Button on it or its parents.
+	/// </summary>
+	internal static class EventSystem
+	{
+		static readonly Dictionary<int, Graphic> pressed = new Dictionary<int, Graphic>();
+
+		/// <summary>Run by the frame before the scripts' Update.</summary>
+		internal static void Step()
+		{
+			foreach (Touch touch in EngineHost.Touches.ToArray())
+			{
+				if (touch.phase == TouchPhase.Began) pressed[touch.fingerId] = TopGraphic(touch.position);
+				if (touch.phase != TouchPhase.Ended || !pressed.TryGetValue(touch.fingerId, out Graphic down)) continue;
+				pressed.Remove(touch.fingerId);
+				Button button = down != null && down == TopGraphic(touch.position) ? down.GetComponentInParent<Button>() : null;
+				if (button != null && button.isActiveAndEnabled && button.IsInteractable()) button.onClick.Invoke();
+			}
+		}
+
+		/// <summary>The last drawn active raycast-target graphic under the point: later in the scene's
+		/// order, and below its parent, is drawn on top.</summary>
+		static Graphic TopGraphic(Vector2 screenPoint)
+		{
+			Graphic top = null;
+			foreach (GameObject root in Engine.objects.Where(g => g.transform.parent == null).ToArray())
+				foreach (Transform t in root.transform.Hierarchy())
+					foreach (Graphic graphic in t.GetComponents<Graphic>())
+						if (graphic.isActiveAndEnabled && graphic.raycastTarget && graphic.rectTransform != null
+							&& RectTransformUtility.RectangleContainsScreenPoint(graphic.rectTransform, screenPoint, graphic.GetComponentInParent<Camera>()))
+							top = graphic;
+			return top;
+		}
 	}
 }

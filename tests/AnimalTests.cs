@@ -238,8 +238,8 @@ public class AnimalTests : EngineTest
 		Assert.True(hints.recordHintPopupButtons[0].interactable);
 		Assert.Equal(((RectTransform)duck.followScript.hintIconGO.transform).anchoredPosition, hints.handIcon.rectTransform.anchoredPosition);
 
-		hints.StopPopupCoroutine();
-		hints.recordingHintPopup.SetActive(false);
+		Tap(512, 200);
+		Assert.False(hints.recordingHintPopup.activeSelf);
 		EngineHost.Run(4);
 		Assert.True(hints.micGroup.gameObject.activeSelf);
 		hints.RecordingFiguredOut = true;

@@ -165,7 +165,7 @@ public class RecordingTests : EngineTest
 		Button delete = UIMenu.Instance.deleteAllCustomAudioButton;
 		Assert.True(delete.interactable);
 
-		GameController.Instance.DeleteAllCustomAudio();
+		Tap(964, 708);
 		Assert.False(File.Exists(Application.persistentDataPath + "/duck_tap.wav"));
 		Assert.Null(duck.customAudioClip);
 		Assert.False(delete.interactable);
