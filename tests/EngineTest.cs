@@ -23,6 +23,18 @@ public abstract class EngineTest : IDisposable
 
 	protected static void Frames(int count) { for (int i = 0; i < count; i++) EngineHost.Step(); }
 
+	/// <summary>The largest value read after each of the frames: how far a pop overshoots.</summary>
+	protected static float Peak(Func<float> value, int frames)
+	{
+		float top = 0;
+		for (int i = 0; i < frames; i++)
+		{
+			EngineHost.Step();
+			top = Mathf.Max(top, value());
+		}
+		return top;
+	}
+
 	/// <summary>A finger down for a frame, then lifted.</summary>
 	protected static void Tap(float x, float y, int finger = 0)
 	{

@@ -209,13 +209,7 @@ public class GateTests : EngineTest
 		Assert.Equal(new[] { false }, input.calls);
 		Assert.Equal("Pas de connexion Internet. Connectez-vous et réessayez.", notice.noInternetMessageText.text);
 		Assert.Equal(0.75f, notice.panel.localScale.x, 3);
-		float top = 0;
-		for (int i = 0; i < 30; i++)
-		{
-			EngineHost.Step();
-			top = Mathf.Max(top, notice.panel.localScale.x);
-		}
-		Assert.True(top > 1.01f);
+		Assert.True(Peak(() => notice.panel.localScale.x, 30) > 1.01f);
 		Assert.Equal(Vector3.one, notice.panel.localScale);
 
 		notice.fadeTapped();

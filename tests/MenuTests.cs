@@ -138,13 +138,7 @@ public class MenuTests : EngineTest
 			go.SetActive(false);
 			go.SetActive(true);
 			Assert.Equal(0.335f, go.transform.localScale.x, 3);
-			float top = 0;
-			for (int i = 0; i < 25; i++)
-			{
-				EngineHost.Step();
-				top = Mathf.Max(top, go.transform.localScale.x);
-			}
-			Assert.True(top > 0.505f);
+			Assert.True(Peak(() => go.transform.localScale.x, 25) > 0.505f);
 			Assert.Equal(Vector3.one * 0.5f, go.transform.localScale);
 		}
 	}
