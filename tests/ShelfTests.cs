@@ -92,6 +92,9 @@ public class ShelfTests : EngineTest
 	public void ShadowsFollowTheScrollWhichIsKeptThroughARebuild()
 	{
 		BookShelfUnityUI shelf = Shelf(Product("Book", false), Product("App", false));
+		HorizontalLayoutGroup hlg = shelf.contentPanel.GetComponent<HorizontalLayoutGroup>();
+		hlg.spacing = 30;
+		hlg.padding.left = 60;
 		shelf.gameObject.SetActive(true);
 		shelf.scrollRect.horizontalNormalizedPosition = 0.04f;
 		EngineHost.Step();
@@ -108,5 +111,7 @@ public class ShelfTests : EngineTest
 		Assert.Equal(0.95f, shelf.scrollRect.horizontalNormalizedPosition);
 		Assert.Equal(2, shelf.contentPanel.childCount);
 		Assert.False(BookShelfContent.Instance.hasNewContent);
+		Assert.Equal(30 * 500f / 768, hlg.spacing, 3);
+		Assert.Equal(39, hlg.padding.left);
 	}
 }

@@ -28,6 +28,10 @@ public class BookShelfUnityUI : MonoBehaviour {
 	public Image rightEdgeShadow;
 
 	private List <GameObject> shelfItems;
+	// The layout group's spacing and padding as first laid out, so each layOut scales them afresh.
+	private float? baseSpacing;
+	private int basePaddingLeft;
+	private int basePaddingRight;
 
 	public virtual void OnEnable(){
 		Canvas rootCanvas = (Canvas)GetComponentInParent(typeof(Canvas));
@@ -65,6 +69,7 @@ public class BookShelfUnityUI : MonoBehaviour {
 		int i;
 		if (shelfItems!=null) {
 			for (i=0; i<shelfItems.Count; i++) {
+				Destroy(((RawImage)((BookShelfItem)shelfItems[i].GetComponent(typeof(BookShelfItem))).mainPicture.GetComponent(typeof(RawImage))).material);
 				Destroy(shelfItems[i]);
 			}
 			shelfItems.Clear();
@@ -93,11 +98,16 @@ public class BookShelfUnityUI : MonoBehaviour {
 		bookSize = new Vector2 (160, 180)*resScale;
 		brickSize = new Vector2 (328, 180)*resScale;
 		
-		// These scale the layout group's current values, so each call to layOut multiplies spacing
-		// and padding by resScale again.
-		hlg.spacing *= resScale;
-		hlg.padding.left = (int)(hlg.padding.left*resScale);
-		hlg.padding.right = (int)(hlg.padding.right*resScale);
+		// These scale the layout group's values as first laid out, so a rebuild doesn't scale them
+		// again.
+		if (baseSpacing == null) {
+			baseSpacing = hlg.spacing;
+			basePaddingLeft = hlg.padding.left;
+			basePaddingRight = hlg.padding.right;
+		}
+		hlg.spacing = baseSpacing.Value*resScale;
+		hlg.padding.left = (int)(basePaddingLeft*resScale);
+		hlg.padding.right = (int)(basePaddingRight*resScale);
 
 		bookShelfPanel.anchoredPosition = Vector2.zero;
 		bookShelfPanel.sizeDelta = new Vector2 (0, bookShelfPanel.sizeDelta.y);
