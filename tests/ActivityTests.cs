@@ -259,8 +259,11 @@ public class ActivityTests : EngineTest
 		Approach(horse.mainCollider, horse.camRefTransform);
 		Assert.True(horse.animator.GetBool("ToIdle"));
 		Collider[] parts = horse.revealColliders;
-		foreach (Collider part in new[] { parts[0], parts[0], parts[1], parts[2] })
+		foreach (Collider part in new[] { parts[0], parts[0], parts[1] })
 			TapOn(part);
+		// The last part is tapped at the very top of its face, on the mask's edge.
+		Vector3 top = Camera.main.WorldToScreenPoint(parts[2].bounds.center + new Vector3(0, 0.1499f, -0.15f));
+		Tap(top.x, top.y);
 		Assert.Equal(new[] { "bb_horse_colour_01", "bb_horse_colour_02", "bb_horse_colour_03" }, Shots());
 		Joined(horse);
 		Assert.All(parts, c => Assert.True(Revealed(c) && !c.enabled));

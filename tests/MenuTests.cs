@@ -158,7 +158,7 @@ public class MenuTests : EngineTest
 		button.interactable = false;
 		Assert.Equal(Color.red, label.color);
 		Assert.Equal(Color.red, icon.color);
-		Assert.Throws<NotSupportedException>(() => button.transition = Selectable.Transition.SpriteSwap);
+		button.transition = Selectable.Transition.SpriteSwap;
 	}
 
 	[Fact]

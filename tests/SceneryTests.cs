@@ -64,6 +64,21 @@ public class SceneryTests : EngineTest
 		TapOn(box);
 		Frames(2);
 		Assert.NotEqual(kind, Object.FindObjectOfType<FlyingInsect>().name);
+
+		// Bushes of a single kind send it out each time.
+		foreach (float x in new[] { -1.5f, -3f })
+		{
+			GameObject stump = Obj("Stump", null, new Vector3(x, 0, 3));
+			BoxCollider stumpBox = stump.AddComponent<BoxCollider>();
+			stumpBox.center = Vector3.up * 0.5f;
+			Surprise single = stump.AddComponent<Surprise>();
+			single.flyingInsectPrefabs = new[] { Insect("Moth") };
+			single.insectSpawnChance = 1;
+			Frames(1);
+			TapOn(stumpBox);
+			EngineHost.Run(3.5f);
+			Assert.False(stumpBox.enabled);
+		}
 		Assert.Empty(EngineHost.Errors);
 	}
 
@@ -73,12 +88,15 @@ public class SceneryTests : EngineTest
 		Scene();
 		Random.InitState(1);
 		Bob leaf = Obj("Leaf", null, Vector3.up).AddComponent<Bob>();
-		leaf.outOfWaterGravity = -0.2f;
 		Swing swing = Obj("Swing", null, Vector3.zero).AddComponent<Swing>();
 		swing.SetAngle(-30);
 		ButterflyFly butterfly = Obj("Butterfly", null, new Vector3(0, 1.6f, 0)).AddComponent<ButterflyFly>();
 		butterfly.flightBounds = new Bounds(new Vector3(0, 1.6f, 0), new Vector3(2, 1, 1));
 		butterfly.bearLookingManager = LookingManager.Instance;
+		ButterflyFly stray = Obj("Stray", null, new Vector3(1.5f, 1.6f, 0)).AddComponent<ButterflyFly>();
+		stray.flightBounds = butterfly.flightBounds;
+		stray.bearLookingManager = LookingManager.Instance;
+		stray.bearInterestProximity = 0;
 		Transform horse = Obj("Horse", null, Vector3.zero).transform;
 		horse.eulerAngles = new Vector3(10, 120, 0);
 		HorseMane mane = Obj("Mane", horse, Vector3.up).AddComponent<HorseMane>();
@@ -96,6 +114,7 @@ public class SceneryTests : EngineTest
 			caught |= LookingManager.Instance.mainObjectOfInterest == butterfly.transform;
 		}
 		Assert.True(caught);
+		Assert.InRange(stray.transform.position.x, -1.1f, 1.1f);
 		bear.transform.position += Vector3.left * 20;
 		Frames(1);
 		Assert.Null(LookingManager.Instance.mainObjectOfInterest);
@@ -116,6 +135,9 @@ public class SceneryTests : EngineTest
 		Rend(Obj("Mul", rings.transform, Vector3.zero));
 		Ripple pond = Obj("Pond", null, new Vector3(1, 2, 3)).AddComponent<Ripple>();
 		pond.ripplePrefab = EngineHost.MakePrefab(rings);
+		Ripple manual = Obj("Manual", null, Vector3.zero).AddComponent<Ripple>();
+		manual.ripplePrefab = pond.ripplePrefab;
+		manual.ripplesPeriod = 0;
 		Ripple wake = Obj("Wake", null, Vector3.zero).AddComponent<Ripple>();
 		Renderer add = Rend(Obj("A", wake.transform, Vector3.zero));
 		wake.addRippleTransform = add.transform;

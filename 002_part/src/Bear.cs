@@ -287,8 +287,8 @@ public class Bear : Animal
             aSource.volume = Mathf.Lerp(startVolume, targetVolume, time / duration);
 			yield return null;
 		}
-        // Sound stops only when the last fade was a fade-out.
-        if (!rubbing)
+        // Sound stops only when the last fade was a fade-out and no newer fade took over.
+        if (!rubbing && fadeRubAudioID == internalID)
         {
             aSource.Stop();
         }

@@ -23,7 +23,7 @@ public class Bird : Animal
 
 	private Plane swingPlane;
 
-	public float swingPunchAmount = 15;
+	public float swingPunchAmount = 30;
 
 	List<int> revealSoundHelper = new List<int>();
 
@@ -244,7 +244,7 @@ public class Bird : Animal
 
 		if (state == State.EndArea)
 		{
-			swing.Punch (30);
+			swing.Punch (swingPunchAmount);
 		}
 
 	}

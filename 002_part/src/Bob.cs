@@ -31,10 +31,10 @@ public class Bob : MonoBehaviour {
 
     private void FixedUpdate()
     {
-        // 0 at the water level and 1 at height below it. Lerp clamps, so above water the gravity
-        // is outOfWaterGravity.
+        // 0 at the water level and 1 at height below it. Lerp clamps, so above water gravity pulls
+        // down by outOfWaterGravity, turning to waterGravity pushing up at height below.
         sinkProgress = (waterLevel - transform.position.y) / height;
-        g = Mathf.Lerp(outOfWaterGravity, waterGravity, sinkProgress);
+        g = Mathf.Lerp(-outOfWaterGravity, waterGravity, sinkProgress);
         v += g;
 
         if (transform.position.y > waterLevel)

@@ -42,9 +42,9 @@ public class ButterflyFly : MonoBehaviour
 	{
 		if (transform.position.x > flightBounds.max.x || transform.position.x < flightBounds.min.x)
 		{
-			// Reverses heading when past either x bound; x is not clamped, so the turn alone
+			// Heads back inward when past either x bound; x is not clamped, so the turn alone
 			// brings the butterfly back.
-			dir *= -1;
+			dir = transform.position.x > flightBounds.max.x ? -90 : 90;
 		}
 
 		angles.x = xGimbal;

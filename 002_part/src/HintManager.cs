@@ -182,6 +182,7 @@ public class HintManager : MonoBehaviour
 	}
 
 	IEnumerator popupWithRecordingHintCoroutine;
+	RectTransform popupHintIconRect;
 	/// <summary>
 	/// Loops the tap-and-hold demo on the chosen follower's hint icon until stopped from outside.
 	/// Popup buttons stay disabled until the first pass reaches its end position, so the demo is
@@ -197,6 +198,7 @@ public class HintManager : MonoBehaviour
 		GameObject hintIconGO = Follower.allFollowers[firstNonBirdFollowerIndex].hintIconGO;
 		hintIconGO.SetActive(true);
 		RectTransform hintIconRect = hintIconGO.GetComponent<RectTransform>();
+		popupHintIconRect = hintIconRect;
 		RectTransform bigMicRect = recordingTapAndHoldFeedbackGO.GetComponent<RectTransform>();
 		Image bigMicImage = recordingTapAndHoldFeedbackGO.GetComponent<Image>();
 		recordingTapAndHoldRadialImage.rectTransform.localScale = Vector3.one * 0.95f;
@@ -294,14 +296,17 @@ public class HintManager : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Returns the feedback and radial objects to their default scale, colour and visibility, since
-	/// stopping mid-loop can leave them faded or shrunk.
+	/// Returns the feedback, radial and hint icon objects to their default scale, colour, place and
+	/// visibility, since stopping mid-loop can leave them faded, pressed or shrunk.
 	/// </summary>
 	public void StopPopupCoroutine()
 	{
 		if(popupWithRecordingHintCoroutine != null)
 		{
 			StopCoroutine(popupWithRecordingHintCoroutine);
+			if(popupHintIconRect.localScale != Vector3.one)
+				popupHintIconRect.anchoredPosition += Vector2.up * 5f;
+			popupHintIconRect.localScale = Vector3.one;
 			recordingTapAndHoldFeedbackGO.GetComponent<RectTransform>().localScale = Vector3.one;
 			recordingTapAndHoldRadialImage.gameObject.SetActive(true);
 			recordingTapAndHoldFeedbackGO.GetComponent<Image>().color = Color.white;

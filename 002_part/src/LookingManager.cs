@@ -163,10 +163,14 @@ public class LookingManager : MonoBehaviour {
 
                 yield return new WaitForSeconds(0.05f);
 
-                openEyeLRenderer.enabled = true;
-                openEyeRRenderer.enabled = true;
-                closedEyeLRenderer.enabled = false;
-                closedEyeRRenderer.enabled = false;
+                // CloseEyes during the blink keeps them closed.
+                if (!eyesClosed)
+                {
+                    openEyeLRenderer.enabled = true;
+                    openEyeRRenderer.enabled = true;
+                    closedEyeLRenderer.enabled = false;
+                    closedEyeRRenderer.enabled = false;
+                }
 
             }
 

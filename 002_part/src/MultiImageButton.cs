@@ -53,9 +53,9 @@ public class MultiImageButton : Button
                     break;
 
                 default:
-                    // Only ColorTint is handled; other transition modes throw whenever the object
-                    // is active.
-                    throw new System.NotSupportedException();
+                    // Only ColorTint tints every graphic; other transition modes do as a Button does.
+                    base.DoStateTransition(state, instant);
+                    break;
             }
         }
     }

@@ -21,9 +21,9 @@ public partial class Ripple : MonoBehaviour
     // Use this for initialization
     void SetUpRipplePool ()
     {
-        // Enough objects to cover overlapping ripples: 2 s / 1.5 s gives 2. The periodic loop
-        // starts only when ripplesPeriod is above 0.
-        numberOfRipples = Mathf.CeilToInt(rippleDuration / ripplesPeriod);
+        // Enough objects to cover overlapping ripples: 2 s / 1.5 s gives 2, and none when manual.
+        // The periodic loop starts only when ripplesPeriod is above 0.
+        numberOfRipples = ripplesPeriod > 0 ? Mathf.CeilToInt(rippleDuration / ripplesPeriod) : 0;
         addRippleTransforms = new Transform[numberOfRipples];
         multiplyRippleTransforms = new Transform[numberOfRipples];
         addRippleRenderers = new Renderer[numberOfRipples];

@@ -54,12 +54,12 @@ public class Surprise : MonoBehaviour, IInteractable
         {
 
             // Picks an insect index different from the last one spawned by any Surprise, since the
-            // field is static. With a single prefab this loop never ends, so at least two are
-            // required.
+            // field is static; a single prefab is taken again.
             int roll = lastRoll;
             while (roll == lastRoll)
             {
                 roll = Random.Range(0, flyingInsectPrefabs.Length);
+                if (flyingInsectPrefabs.Length == 1) break;
 
             }
 

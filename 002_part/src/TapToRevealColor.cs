@@ -79,8 +79,8 @@ public class TapToRevealColor : MonoBehaviour, IInteractable
 
     private IEnumerator GrowFilledCircle( Vector2 normCoords )
     {
-        int originX = Mathf.RoundToInt( normCoords.x * maskTexture.width );
-        int originY = Mathf.RoundToInt( normCoords.y * maskTexture.height );
+        int originX = Mathf.Min( Mathf.RoundToInt( normCoords.x * maskTexture.width ), maskTexture.width - 1 );
+        int originY = Mathf.Min( Mathf.RoundToInt( normCoords.y * maskTexture.height ), maskTexture.height - 1 );
 
         float time = 0.0f;
         float duration = 1.0f/growSpeed;
@@ -99,7 +99,7 @@ public class TapToRevealColor : MonoBehaviour, IInteractable
 
         // A last fill at full size makes sure every pixel is set, even if the final frame's eased
         // radius fell short.
-        FillCircle( originX, originY, maskTextureSize );
+        FillCircle( originX, originY, maxRadius );
         maskTexture.SetPixels( maskTexturePixels );
         shouldApply = true;
         revealFinished = true;

@@ -164,8 +164,8 @@ public class VoiceRecordingEngine : MonoBehaviour
         if (voiceOverTresholdDuration >= minVoiceTresholdDuration)
         {
             // Back up by the time spent above the threshold, to where the voice first crossed it:
-            // 0.1 s at 22050 Hz is 2205 samples. A negative result is clamped in
-            // ProcessRecordedClip.
+            // 0.1 s at 22050 Hz is 2205 samples. A negative result wraps to the looping buffer's
+            // end in ProcessRecordedClip.
             voiceStartPos = Microphone.GetPosition(null);
             voiceStartPos -= Mathf.RoundToInt(voiceOverTresholdDuration * frequency);
         }
@@ -226,7 +226,7 @@ public class VoiceRecordingEngine : MonoBehaviour
         // Keeps recordingDuration minus half the end silence: 2.0 s with 1.5 s silence keeps 1.25
         // s, or 27562 samples at 22050 Hz.
         if (voiceStartPos < 0)
-            voiceStartPos = 0;
+            voiceStartPos += recordedClip.samples;
 
         int remainingSampleCount = Mathf.RoundToInt(recordedClip.frequency * (recordingDuration - (endRecSilenceDuration * .5f)));
         
