@@ -175,7 +175,7 @@ public class Animal : MonoBehaviour, IInteractable
 		if (noteGO != null)
 			Destroy(noteGO);
 		
-		noteGO = (GameObject)Instantiate(notePrefab);
+		noteGO = Instantiate(notePrefab);
 		if (state == State.EndArea && noteParentTransformEndArea != null)
 		{
 			noteGO.transform.localScale = noteParentTransformEndArea.localScale;

@@ -84,7 +84,7 @@ public class BookShelfParentGate : MonoBehaviour {
 		//With no internet available, it's best to display a dialogue saying there's no internet.
 		//The player should always have the option to access their apps/videos.
 		GameObject noInternet;
-		noInternet = (GameObject)Instantiate (noInternetPrefab);
+		noInternet = Instantiate (noInternetPrefab);
 		// Parented beside the gate with worldPositionStays false so it keeps its prefab layout
 		// after the gate is gone.
 		noInternet.transform.SetParent (transform.parent, false);

@@ -143,7 +143,7 @@ public class BookShelfUnityUI : MonoBehaviour {
 		for (i = 0; i < BookShelfContent.Instance.products.Length; i++) {
             //Instantiate prefabs and parent them to the content window
             GameObject bookShelfItem;
-			bookShelfItem = (GameObject)Instantiate (bookShelfItemPrefab);
+			bookShelfItem = Instantiate (bookShelfItemPrefab);
 			// Items are added in product order, so the layout group shows them in that order and
 			// productIndex stays aligned with the array.
 			bookShelfItem.transform.SetParent (contentPanel);
@@ -214,7 +214,7 @@ public class BookShelfUnityUI : MonoBehaviour {
 
 	public virtual void displayParentGate (int productIndex) {
 		GameObject parentGate;
-		parentGate = (GameObject)Instantiate (parentGatePrefab);
+		parentGate = Instantiate (parentGatePrefab);
 		parentGate.transform.SetParent (canvas, false);
 		parentGate.transform.localScale = Vector3.one;
 		BookShelfParentGate pg = (BookShelfParentGate) parentGate.GetComponent(typeof(BookShelfParentGate));

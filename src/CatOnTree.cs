@@ -181,7 +181,7 @@ public class CatOnTree : MonoBehaviour, IInteractable {
 		// The clip is picked from the progress the punch will reach, not the current one.
 		int audioEffectIndex =  Mathf.Clamp(Mathf.FloorToInt((paintProgressAudioClips.Length-1) * (-normalizedAmount + normalizedProgress)), 0, paintProgressAudioClips.Length-1) ;
 		MusicManager.Instance.PlayClip(paintProgressAudioClips[Mathf.Clamp(audioEffectIndex, 0, paintProgressAudioClips.Length-1)],1f);
-		Debug.Log ("Future progress: " + (+ -normalizedAmount + normalizedProgress) + ", audioEffectIndex: " + audioEffectIndex  );
+		Debug.Log ("Future progress: " + (-normalizedAmount + normalizedProgress) + ", audioEffectIndex: " + audioEffectIndex  );
 		while (time < duration && internalID == punchBasketDownID) {
 			Vector3 pos = transform.position;
 			pos.y = Tween.QuadOut(time, startPos.y, changeInYPos, duration);

@@ -42,9 +42,7 @@ public class MultiImageButton : Button
                 break;
         }
 
-        bool flag = this.gameObject.activeInHierarchy; 
-
-        if (flag)
+        if (this.gameObject.activeInHierarchy)
         {
             switch (base.transition)
             {

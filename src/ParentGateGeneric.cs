@@ -178,7 +178,7 @@ public class ParentGateGeneric : MonoBehaviour
 		while (Input.GetMouseButton(0) && Input.GetMouseButton(1))
 		{
 			lastTrackingTime = Time.time;
-			delta = (Vector2)(Input.mousePosition - (Vector3)mouseInitPosition);
+			delta = Input.mousePosition - (Vector3)mouseInitPosition;
 			yield return null;
 		}
 		GateInstructionType performedMouseGesture = evaluateGesture(delta);
@@ -292,7 +292,6 @@ public class ParentGateGeneric : MonoBehaviour
 	public virtual Vector3 BackOut(float t, Vector3 b, Vector3 c, float d, float overshoot)
 	{
 		t = t / d - 1;
-		Vector3 co = c;
-		return co * (t * t * ((overshoot + 1) * t + overshoot) + 1) + b;
+		return c * (t * t * ((overshoot + 1) * t + overshoot) + 1) + b;
 	}
 }

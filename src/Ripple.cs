@@ -35,8 +35,8 @@ public partial class Ripple : MonoBehaviour
 			SetUpRipplePool();
 		if (addRippleTransform == null)
 			return;
-		addRippleRenderer = addRippleTransform.gameObject.GetComponent<Renderer>() as Renderer;
-		multiplyRippleRenderer = multiplyRippleTransform.gameObject.GetComponent<Renderer>() as Renderer;
+		addRippleRenderer = addRippleTransform.gameObject.GetComponent<Renderer>();
+		multiplyRippleRenderer = multiplyRippleTransform.gameObject.GetComponent<Renderer>();
 		addRippleRenderer.enabled = false;
 		multiplyRippleRenderer.enabled = false;
 	}

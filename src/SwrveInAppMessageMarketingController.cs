@@ -76,7 +76,7 @@ public class SwrveInAppMessageMarketingController : MonoBehaviour
             return;
         }
 
-        GameObject go = (GameObject) Instantiate(_parentGatePrefab);
+        GameObject go = Instantiate(_parentGatePrefab);
         
         go.BroadcastMessage("SetProductUrlFromSwrveMessage", url);
     }

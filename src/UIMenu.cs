@@ -149,7 +149,7 @@ public class UIMenu : MonoBehaviour
             time += Time.deltaTime;
             if (time > duration) time = duration;
 
-            rect.anchoredPosition = (Vector2)Tween.QuadInOut(time, initPos, changeInPos, duration);
+            rect.anchoredPosition = Tween.QuadInOut(time, initPos, changeInPos, duration);
 
             yield return null;
         }
