@@ -134,9 +134,9 @@ public class ButterflyFly : MonoBehaviour
 
 	bool IsButterflyInFrontOf(Transform refTransform)
 	{
-		Vector3 bearTransform = refTransform.forward;
-		Vector3 targetDirNormalized = transform.position - refTransform.position;
+		Vector3 headForward = refTransform.forward;
+		Vector3 targetDir = transform.position - refTransform.position;
 		// In front means within 75 degrees of the head's forward direction.
-		return Vector3.Angle(bearTransform, targetDirNormalized) < 75;
+		return Vector3.Angle(headForward, targetDir) < 75;
 	}
 }

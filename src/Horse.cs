@@ -50,11 +50,11 @@ public class Horse : Animal
 	{
 		base.FullColor();
 
-		Component[] target = GetComponentsInChildren(typeof(TapToRevealColor));
-		if (target != null)
+		Component[] reveals = GetComponentsInChildren(typeof(TapToRevealColor));
+		if (reveals != null)
 		{
-			foreach (TapToRevealColor a in target)
-				a.RevealAllInstantly();
+			foreach (TapToRevealColor reveal in reveals)
+				reveal.RevealAllInstantly();
 		}
 	}
 	#endregion

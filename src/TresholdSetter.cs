@@ -18,11 +18,11 @@ public class TresholdSetter : MonoBehaviour {
 	public void SliderValueChange( float value )
     {
         VoiceRecordingEngine.minVoiceLevel = value;
-        int val = Mathf.RoundToInt(value * 100);
+        int hundredths = Mathf.RoundToInt(value * 100);
 
-        // Formats to two decimals, e.g. 0.07 gives val 7, shown as "0.07".
-        int a = val / 100;
-        int b = val - a * 100;
-        valueText.text = a + "." + b.ToString("00");
+        // Formats to two decimals, e.g. 0.07 gives 7 hundredths, shown as "0.07".
+        int units = hundredths / 100;
+        int fraction = hundredths - units * 100;
+        valueText.text = units + "." + fraction.ToString("00");
     }
 }

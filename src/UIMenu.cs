@@ -46,9 +46,9 @@ public class UIMenu : MonoBehaviour
             // Diagonal in inches, rounded to one decimal: 1080x1920 at 480 dpi gives about 2202.9
             // px / 480 = 4.6, so the reference stays 500.
             float screenDiag = Mathf.Sqrt(Screen.height * Screen.height + Screen.width * Screen.width);
-            float dpiConvertedS = screenDiag / dpi;
-            dpiConvertedS = Mathf.Round(dpiConvertedS * 10) / 10;
-            if (dpiConvertedS > 7)
+            float screenDiagInches = screenDiag / dpi;
+            screenDiagInches = Mathf.Round(screenDiagInches * 10) / 10;
+            if (screenDiagInches > 7)
             {
                 referenceResolutionY = 768;
             }

@@ -279,7 +279,7 @@ public class VoiceRecordingEngine : MonoBehaviour
         float accumulatedSampleLevel = 0;
         Vector3 prevPoint = Vector3.zero;
 
-        int as_i = 0;
+        int pointIndex = 0;
         for (int i = 0; i < samples.Length; i += windowLength)
         {
             int toSample = Mathf.Min(i + windowLength, samples.Length);
@@ -290,13 +290,13 @@ public class VoiceRecordingEngine : MonoBehaviour
             }
             sampleLevel /= toSample - i;
 
-            Vector3 point = new Vector3(as_i * .2f, sampleLevel * 10f, 0);
+            Vector3 point = new Vector3(pointIndex * .2f, sampleLevel * 10f, 0);
 
             Debug.DrawLine(prevPoint, point, Color.red);
 
             prevPoint = point;
             accumulatedSampleLevel = sampleLevel;
-            as_i += 1;
+            pointIndex += 1;
         }
         Debug.Break();
     }
