@@ -178,13 +178,13 @@ public class Horse : Animal
 		if (state == State.Following)
 		{
 			// Calculate walking
-			Vector3 pointerDelta = new Vector3(followScript.targetXPosition - transform.position.x, 0f, 0f);
+			Vector3 targetDelta = new Vector3(followScript.targetXPosition - transform.position.x, 0f, 0f);
 			Vector3 bearDelta = new Vector3(bearTransform.position.x - transform.position.x, 0f, 0f);
 			
 			if (isWalking)
 			{
 				// If the bear is not forcing bear to go opposite direction
-				if (bearDelta.x * pointerDelta.x > 0)
+				if (bearDelta.x * targetDelta.x > 0)
 				{
 					Vector3 pos = transform.position;
 					pos.x += Mathf.Sign(bearDelta.x) * Bear.walkingSpeed * Time.deltaTime;
@@ -198,11 +198,11 @@ public class Horse : Animal
 			else
 			{
 				// If the bear is not forcing bear to go opposite direction
-				if (bearDelta.x * pointerDelta.x > 0)
+				if (bearDelta.x * targetDelta.x > 0)
 				{
 					// A 0.6 dead zone keeps the horse from starting to walk for small target
 					// offsets.
-					if (pointerDelta.x > 0.6f)
+					if (targetDelta.x > 0.6f)
 					{
 						Vector3 pos = transform.position;
 						pos.x += Bear.walkingSpeed * Time.deltaTime;
@@ -212,7 +212,7 @@ public class Horse : Animal
 
 						transform.eulerAngles = Vector3.up * 90f;
 					}
-					else if (pointerDelta.x < -0.6f)
+					else if (targetDelta.x < -0.6f)
 					{
 						Vector3 pos = transform.position;
 						pos.x -= Bear.walkingSpeed * Time.deltaTime;

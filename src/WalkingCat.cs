@@ -24,14 +24,14 @@ public class WalkingCat : Animal
         {
             // Only x is used. The cat moves only while the follow target and the bear are on the
             // same side of it (product above 0).
-            Vector3 deltaVecCatBear = new Vector3(followScript.targetXPosition - transform.position.x, 0, 0);
+            Vector3 deltaVecTarget = new Vector3(followScript.targetXPosition - transform.position.x, 0, 0);
             Vector3 deltaVecBear = new Vector3(bearTransform.position.x - transform.position.x, 0, 0);
 
             if (isWalking)
             {
                 // While walking it heads toward the bear, not the target, and stops once they are
                 // on opposite sides or either lines up with the cat.
-                if (deltaVecBear.x * deltaVecCatBear.x > 0)
+                if (deltaVecBear.x * deltaVecTarget.x > 0)
                 {
                     Vector3 pos = transform.position;
                     pos.x += Mathf.Sign(deltaVecBear.x) * Bear.walkingSpeed * Time.deltaTime;
@@ -45,11 +45,11 @@ public class WalkingCat : Animal
             else //not walking
             {
 
-                if (deltaVecBear.x * deltaVecCatBear.x > 0)
+                if (deltaVecBear.x * deltaVecTarget.x > 0)
                 {
                     // A 0.5-unit dead zone around the target keeps the cat from starting and
                     // stopping every frame.
-                    if (deltaVecCatBear.x > .5f)
+                    if (deltaVecTarget.x > .5f)
                     {
                         Vector3 pos = transform.position;
                         pos.x += Bear.walkingSpeed * Time.deltaTime;
@@ -59,7 +59,7 @@ public class WalkingCat : Animal
                         // turns into -1.
                         transform.eulerAngles = Vector3.up * 90;
                     }
-                    else if (deltaVecCatBear.x < -.5f)
+                    else if (deltaVecTarget.x < -.5f)
                     {
                         Vector3 pos = transform.position;
                         pos.x -= Bear.walkingSpeed * Time.deltaTime;
